@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace DynamicLoadingKit
+{
+	/// <summary>
+	/// Holds no data yet.
+	/// </summary>
+	internal class YieldInstructionInfo
+	{
+	}
+}
