@@ -59,7 +59,7 @@ namespace DynamicLoadingKit {
 			// as one Debug.Log entry, then cleared for the next run.
 			if (samples.Count == 0) {
 				profileTimer.Reset();
-				Debug.Log(string.Join("\n", profileText.ToArray()));
+				UnityEngine.Debug.Log(string.Join("\n", profileText.ToArray()));
 				profileText.Clear();
 			}
 		}

@@ -25,7 +25,7 @@ namespace DynamicLoadingKit
 				// time is never below 0.
 				if (value < 0) 
 				{
-					Debug.LogError("Frame Time Limit cannot be less than 0. Setting to .014 (a little less than 60 FPS).");
+					UnityEngine.Debug.LogError("Frame Time Limit cannot be less than 0. Setting to .014 (a little less than 60 FPS).");
 					frameTimeLimit = .014d;
 				}
 				else
@@ -50,7 +50,7 @@ namespace DynamicLoadingKit
 				// because the suspension count never drops below 0.
 				if (value < 0) 
 				{
-					Debug.LogError("Suspension Frame Limit cannot be less than or equal to 0. Setting to 1");
+					UnityEngine.Debug.LogError("Suspension Frame Limit cannot be less than or equal to 0. Setting to 1");
 					suspensionFrameLimit = 1;	
 				}
 				else

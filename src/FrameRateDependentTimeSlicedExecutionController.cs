@@ -24,7 +24,7 @@ namespace DynamicLoadingKit
 				// suspension limit able to grant a start.
 				if (value < 0) 
 				{
-					Debug.LogError("Execution Start Frame Time Limit cannot be less than 0. Setting to .014 (a little less than 60 FPS).");
+					UnityEngine.Debug.LogError("Execution Start Frame Time Limit cannot be less than 0. Setting to .014 (a little less than 60 FPS).");
 					executionStartFrameTimeLimit = .014d;
 				}
 				else
@@ -49,7 +49,7 @@ namespace DynamicLoadingKit
 				// because the suspension count never drops below 0.
 				if (value < 0) 
 				{
-					Debug.LogError("Suspension Frame Limit cannot be less than or equal to 0. Setting to 1");
+					UnityEngine.Debug.LogError("Suspension Frame Limit cannot be less than or equal to 0. Setting to 1");
 					suspensionFrameLimit = 1;	
 				}
 				else
@@ -71,7 +71,7 @@ namespace DynamicLoadingKit
 				// false straight after any start.
 				if(value <= 0) 
 				{
-					Debug.LogError("Time Slice must be greater than 0 seconds. Setting to .005 (default value).");
+					UnityEngine.Debug.LogError("Time Slice must be greater than 0 seconds. Setting to .005 (default value).");
 					timeSlice = .005d;	
 				}
 				else

@@ -159,9 +159,9 @@ namespace DynamicLoadingKit
             loadingPatterns[index].CopyTo(theCopy);
 
             LoadingPatternType lpType = theCopy.GetPreInitLoadingPatternType();
-            // Pattern types below SectionedPattern use only one cell pattern, so any extra entries
+            // Pattern types below UniformSectioned use only one cell pattern, so any extra entries
             // are cut off.
-            if(lpType < LoadingPatternType.SectionedPattern && theCopy.cellPatterns.Length > 1)
+            if(lpType < LoadingPatternType.UniformSectioned && theCopy.cellPatterns.Length > 1)
             {
                 System.Array.Resize(ref theCopy.cellPatterns, 1);
             }
