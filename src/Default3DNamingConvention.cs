@@ -1,0 +1,43 @@
+namespace DynamicLoadingKit
+{
+    /// <summary>
+    /// The naming convention used for three-dimensional cells when none (or no fitting one) is
+    /// assigned: group, column, row and layer, plus the chunk for chunked cells, joined by
+    /// underscores and numbered from 1. Column 3, row 5, layer 2 of the group Caves is
+    /// "Caves_3_5_2", and its first chunk "Caves_3_5_2_1".
+    /// </summary>
+    internal sealed class Default3DNamingConvention : INamingConvention
+    {
+        #region Constants
+        internal const string FORMAT = "%g_%x_%y_%z";
+        internal const string CHUNKED_FORMAT = "%g_%x_%y_%z_%c";
+        #endregion
+
+        #region Fields
+        private readonly string format;
+        #endregion
+
+        #region Constructors
+        /// <param name="usesChunking"> Whether the cells named are split into chunks. </param>
+        internal Default3DNamingConvention(bool usesChunking = false)
+        {
+            format = usesChunking ? CHUNKED_FORMAT : FORMAT;
+        }
+        #endregion
+
+        #region Properties
+        public string Format
+        {
+            get { return format; }
+        }
+
+        /// <summary>
+        /// The default numbers cells from 1, as the public, one-based cell indices do.
+        /// </summary>
+        public bool NumberingStartsAt0
+        {
+            get { return false; }
+        }
+        #endregion
+    }
+}

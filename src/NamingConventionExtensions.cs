@@ -1,0 +1,114 @@
+using System.Text;
+
+namespace DynamicLoadingKit
+{
+    internal static class NamingConventionExtensions
+    {
+        #region Methods
+        /// <summary>
+        /// The convention a level of detail names its cells with. An unassigned convention (null,
+        /// or one whose format was never filled in) gives the default for the kind of cell; an
+        /// assigned one must fit the kind of cell.
+        /// </summary>
+        /// <exception cref="InvalidNameException"> An assigned convention does not fit. </exception>
+        internal static INamingConvention GetCorrectNamingConvention(NamingConvention namingConvention, bool is3D, bool usesChunking)
+        {
+            if (namingConvention == null || string.IsNullOrEmpty(namingConvention.Format))
+            {
+                if (is3D)
+                    return new Default3DNamingConvention(usesChunking);
+                return new Default2DNamingConvention(usesChunking);
+            }
+
+            return namingConvention.GetCorrectNamingConvention(is3D, usesChunking);
+        }
+
+        /// <summary>
+        /// Turns the convention's format into a string.Format pattern. The arguments the pattern
+        /// expects are, in this order: the group name (only when baseName is null), the column,
+        /// the row, the layer (only when is3D) and the chunk (only when multiChunk).
+        /// <para>With baseName given, %g is replaced by baseName itself, so "%g_%x_%y" with
+        /// baseName "Terrain" gives "Terrain_{0}_{1}"; without it the same format gives
+        /// "{0}_{1}_{2}". Braces in the format or in baseName are escaped, so they appear in the
+        /// formatted name as they are.</para>
+        /// </summary>
+        /// <exception cref="InvalidNameException"> The format has %z for 2D cells or %c for cells
+        /// without chunks, for which no argument is passed. </exception>
+        internal static string GetStringFormatVersion(this INamingConvention namingConvention, bool is3D, bool multiChunk, string baseName = null)
+        {
+            int columnArgument = baseName == null ? 1 : 0;
+            int rowArgument = columnArgument + 1;
+            int layerArgument = rowArgument + 1;
+            int chunkArgument = is3D ? layerArgument + 1 : layerArgument;
+
+            string format = namingConvention.Format;
+            StringBuilder stringFormat = new StringBuilder(format.Length + 16);
+
+            for (int i = 0; i < format.Length; ++i)
+            {
+                char character = format[i];
+
+                if (character == '%' && i + 1 < format.Length)
+                {
+                    char placeholder = format[i + 1];
+                    switch (placeholder)
+                    {
+                        case 'g':
+                            if (baseName == null)
+                                AppendArgument(stringFormat, 0);
+                            else
+                                AppendEscaped(stringFormat, baseName);
+                            ++i;
+                            continue;
+                        case 'x':
+                            AppendArgument(stringFormat, columnArgument);
+                            ++i;
+                            continue;
+                        case 'y':
+                            AppendArgument(stringFormat, rowArgument);
+                            ++i;
+                            continue;
+                        case 'z':
+                            if (!is3D)
+                                throw new InvalidNameException("The naming convention format \"" + format + "\" has a layer placeholder (%z), but it is used to name 2D cells, which have no layer.");
+                            AppendArgument(stringFormat, layerArgument);
+                            ++i;
+                            continue;
+                        case 'c':
+                            if (!multiChunk)
+                                throw new InvalidNameException("The naming convention format \"" + format + "\" has a chunk placeholder (%c), but it is used to name cells without chunks.");
+                            AppendArgument(stringFormat, chunkArgument);
+                            ++i;
+                            continue;
+                    }
+                }
+
+                AppendEscaped(stringFormat, character);
+            }
+
+            return stringFormat.ToString();
+        }
+
+        private static void AppendArgument(StringBuilder stringFormat, int argumentIndex)
+        {
+            stringFormat.Append('{').Append(argumentIndex).Append('}');
+        }
+
+        private static void AppendEscaped(StringBuilder stringFormat, string text)
+        {
+            for (int i = 0; i < text.Length; ++i)
+                AppendEscaped(stringFormat, text[i]);
+        }
+
+        /// <summary>
+        /// Doubles braces, which string.Format reads as one literal brace.
+        /// </summary>
+        private static void AppendEscaped(StringBuilder stringFormat, char character)
+        {
+            if (character == '{' || character == '}')
+                stringFormat.Append(character);
+            stringFormat.Append(character);
+        }
+        #endregion
+    }
+}
