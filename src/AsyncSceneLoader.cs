@@ -416,8 +416,8 @@ namespace DynamicLoadingKit
             if (asyncLoadStrategy == AsyncLoadStrategy.OneChunkAtATime)
             {
                 // One instance serves every chunk, because only one load is in flight at a time.
-                // OnSceneLoaded removes its key before the next AddLoadingScene, and the list
-                // holds this same instance, so entry 0 carries the newest root.
+                // OnSceneLoaded removes its key before the next AddLoadingScene, and the list is
+                // cleared after each attach, so entry 0 is the newest root.
                 LoadingScene loadingScene = pool.GetObject();
                 foreach (T cell in cells)
                 {
@@ -443,6 +443,7 @@ namespace DynamicLoadingKit
                         Scene sceneObj = loadedScene.rootObjectOfScene.scene;
                         loadedScene.worldCell.AttachCellObjectToCell(loadedScene.rootObjectOfScene, CellObjectPositioned.Maybe, loadedScene.chunkIndex);
                         SceneManager.UnloadSceneAsync(sceneObj);
+                        user.loadedScenes.Clear();
                     }
                 }
 
