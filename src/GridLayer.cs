@@ -109,6 +109,7 @@ namespace DynamicLoadingKit
         internal int OneBasedOriginCellColumn { get { return OneBasedOriginCell.column; } }
         internal int OneBasedOriginCellLayer { get { return OneBasedOriginCell.layer; } }
         internal InBoundsChecker InBoundsChecker { get; private set; }
+        internal Dictionary<Cell, WorldCell>.ValueCollection WorldCells { get { return worldCells.Values; } }
         internal WorldGridBase WorldGrid { get { return gridLayerState.worldGrid; } }
 
         #endregion
@@ -151,6 +152,7 @@ namespace DynamicLoadingKit
 
             // Get LOD object getter functions, get starting get/set functionality settings for layer
             InitializeGetLODFunctions(errorList);
+            if (errorList.Count > 0) return;
 
             // Create Functions That Apply GameObject Layers And Tags
             CreateGOSetFunctions();
@@ -1531,10 +1533,6 @@ namespace DynamicLoadingKit
 
         // DeRegisterAllLODsWithSubController
         internal void DeRegisterAllLODsWithSubController(int[] idsToDeregister = null) {
-
-            // This returns early when the layer has no layer-level sub controller, even if LODs
-            // registered through the world's controller or an override.
-            if (gridLayerState.primaryCellObjectSubController == null) return;
 
             if (idsToDeregister == null)
                 idsToDeregister = primaryCellObjectSubControllerIDs;
