@@ -54,6 +54,10 @@ namespace DynamicLoadingKit
             return true;
         }
 
+        /// <summary>
+        /// The inner areas already followed the endless grid adjustments when the reset completed,
+        /// and nothing else here depends on the origin cells.
+        /// </summary>
         public void OnOriginCellsChanged(ReadOnlyArray<Cell> newOriginCells) { }
 
         /// <summary>
