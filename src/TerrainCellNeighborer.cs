@@ -15,8 +15,8 @@ namespace DynamicLoadingKit
 		public bool InvokeOnCellsAddedMethodBeforeCellsAreActivated {get{return true;}}
 		public bool InvokeOnCellsAddedMethodAfterCellsAreActivated {get{return true;}}
 		
-		public bool InvokeOnCellsRemovedMethodBeforeCellsAreDeactivated {get{return false;}}
-		public bool InvokeOnCellsRemovedMethodAfterCellsAreDeactivated {get{return true;}}
+		public bool InvokeOnCellsRemovedMethodBeforeCellsAreDeactivated {get{return true;}}
+		public bool InvokeOnCellsRemovedMethodAfterCellsAreDeactivated {get{return false;}}
 		
 		
 		public IEnumerator<YieldInstruction> OnCellsRemoved (ReadOnlyList<WorldCell> cells, bool areCellsActive, int totalBatchesToExpect, int batchNumber)
