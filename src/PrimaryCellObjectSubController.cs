@@ -86,8 +86,6 @@ namespace DynamicLoadingKit
         /// controller.</param>
         public void Register(ILODGroup LODGroup, out int primaryCellObjectSubControllerID)
         {
-            if (cellObjectLoader == null)
-                throw new System.InvalidOperationException("The Primary Cell Object Sub Controller on " + name + " has no Cell Object Loader assigned, so LOD group " + LODGroup.GroupName + " cannot be registered with it.");
 
             int loaderID;
             cellObjectLoader.Register(LODGroup, out loaderID);

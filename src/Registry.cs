@@ -29,16 +29,9 @@ namespace DynamicLoadingKit
         /// The registrant registered under <paramref name="ID"/>.
         /// </summary>
         /// <param name="ID">An ID returned by <see cref="Register"/> and not yet deregistered.</param>
-        /// <exception cref="KeyNotFoundException">Nothing is registered under the ID.</exception>
         public T this[int ID]
         {
-            get
-            {
-                if (ID < 0 || ID >= registrants.Count || registrants[ID] == null)
-                    throw new KeyNotFoundException("No registrant is registered under the ID " + ID + ".");
-
-                return registrants[ID];
-            }
+            get { return registrants[ID]; }
         }
         #endregion
 
@@ -49,9 +42,6 @@ namespace DynamicLoadingKit
         /// </summary>
         internal int Register(T registrant)
         {
-            if (registrant == null)
-                throw new System.ArgumentNullException("registrant");
-
             if (freeIDs.Count > 0)
             {
                 int reusedID = freeIDs.Pop();
@@ -66,12 +56,8 @@ namespace DynamicLoadingKit
         /// <summary>
         /// Removes the registrant with the given ID and frees the ID for reuse.
         /// </summary>
-        /// <exception cref="KeyNotFoundException">Nothing is registered under the ID.</exception>
         internal void DeRegister(int ID)
         {
-            if (ID < 0 || ID >= registrants.Count || registrants[ID] == null)
-                throw new KeyNotFoundException("Cannot deregister the ID " + ID + ", as nothing is registered under it.");
-
             registrants[ID] = null;
             freeIDs.Push(ID);
         }
