@@ -87,7 +87,10 @@ namespace DynamicLoadingKit
 
         public override int GetHashCode()
         {
-            return ThreeDimensionalCellComparer.HashOf(row, column, layer);
+            unchecked
+            {
+                return (row * 397 ^ column) * 397 ^ layer;
+            }
         }
         #endregion
     }

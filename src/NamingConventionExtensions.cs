@@ -32,8 +32,8 @@ namespace DynamicLoadingKit
         /// "{0}_{1}_{2}". Braces in the format or in baseName are escaped, so they appear in the
         /// formatted name as they are.</para>
         /// </summary>
-        /// <exception cref="InvalidNameException"> The format has %z for 2D cells or %c for cells
-        /// without chunks, for which no argument is passed. </exception>
+        /// <remarks>The convention must fit the cells (checked by the naming convention before it
+        /// is used): %z only for 3D cells and %c only for cells with chunks.</remarks>
         internal static string GetStringFormatVersion(this INamingConvention namingConvention, bool is3D, bool multiChunk, string baseName = null)
         {
             int columnArgument = baseName == null ? 1 : 0;
@@ -69,14 +69,10 @@ namespace DynamicLoadingKit
                             ++i;
                             continue;
                         case 'z':
-                            if (!is3D)
-                                throw new InvalidNameException("The naming convention format \"" + format + "\" has a layer placeholder (%z), but it is used to name 2D cells, which have no layer.");
                             AppendArgument(stringFormat, layerArgument);
                             ++i;
                             continue;
                         case 'c':
-                            if (!multiChunk)
-                                throw new InvalidNameException("The naming convention format \"" + format + "\" has a chunk placeholder (%c), but it is used to name cells without chunks.");
                             AppendArgument(stringFormat, chunkArgument);
                             ++i;
                             continue;
