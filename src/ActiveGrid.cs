@@ -105,6 +105,10 @@ namespace DynamicLoadingKit
         #region MonoBehaviour Messages
         private void Start()
         {
+            // A World whose set-up failed is disabled and takes no users.
+            if (!world.enabled)
+                return;
+
             world.Register(this);
 
             if (startFromSavedState)

@@ -1207,13 +1207,12 @@ namespace DynamicLoadingKit
                     FindRowFromThisLayerThatLinesUpWithRowFromBaseLayer = (rowFromBaseLayer) => gridLayerState.worldGrid.Rows * rowFromBaseLayer;
 
                     FindRowFromBaseLayerThatRowFromThisLayerIsIn = (rowFromThisLayer) => {
-                        // C# integer division truncates toward zero, so negative rows need the
-                        // extra minus one to floor instead. Example with 4 rows per base row: row
-                        // -1 gives -1/4 = 0, minus 1 = -1, which is the base row that holds it.
-                        // This is exact only when the row is not a multiple of the row count; row
-                        // -4 gives -2.
+                        // C# integer division truncates toward zero, so negative rows are moved
+                        // up by one and get the extra minus one to floor instead. Example with 4
+                        // rows per base row: row -1 gives 0/4 - 1 = -1 and row -4 gives -3/4 - 1
+                        // = -1, the base row that holds them.
                         if (rowFromThisLayer < 0)
-                            return (rowFromThisLayer / gridLayerState.worldGrid.Rows) - 1;
+                            return ((rowFromThisLayer + 1) / gridLayerState.worldGrid.Rows) - 1;
                         else
                             return rowFromThisLayer / gridLayerState.worldGrid.Rows;
                     };
@@ -1233,9 +1232,9 @@ namespace DynamicLoadingKit
                         rowTranslationArray = null;
 
                         // With uniform spacing, division replaces the array lookup. Example with
-                        // spacing 2: sub row 5 maps to base row 2. This truncates toward zero,
-                        // unlike the one-row case above, which has a negative correction.
-                        FindRowFromBaseLayerThatRowFromThisLayerIsIn = (rowFromThisLayer) => rowFromThisLayer / spacingIfUniform;
+                        // spacing 2: sub row 5 maps to base row 2. Negative rows are floored as in
+                        // the one-row case above: sub row -1 maps to base row -1.
+                        FindRowFromBaseLayerThatRowFromThisLayerIsIn = (rowFromThisLayer) => rowFromThisLayer < 0 ? ((rowFromThisLayer + 1) / spacingIfUniform) - 1 : rowFromThisLayer / spacingIfUniform;
                         FindRowFromThisLayerThatLinesUpWithRowFromBaseLayer = (rowFromBaseLayer) => rowFromBaseLayer * spacingIfUniform;
                     }
                     else {
@@ -1280,7 +1279,7 @@ namespace DynamicLoadingKit
                         // Same floor correction as for rows: truncating division would put column
                         // -1 in base column 0, so one is subtracted for negative columns.
                         if (columnFromThisLayer < 0)
-                            return (columnFromThisLayer / gridLayerState.worldGrid.Columns) - 1;
+                            return ((columnFromThisLayer + 1) / gridLayerState.worldGrid.Columns) - 1;
                         else
                             return columnFromThisLayer / gridLayerState.worldGrid.Columns;
                     };
@@ -1299,7 +1298,7 @@ namespace DynamicLoadingKit
 
                         columnTranslationArray = null;
 
-                        FindColumnFromBaseLayerThatColumnFromThisLayerIsIn = (columnFromThisLayer) => columnFromThisLayer / spacingIfUniform;
+                        FindColumnFromBaseLayerThatColumnFromThisLayerIsIn = (columnFromThisLayer) => columnFromThisLayer < 0 ? ((columnFromThisLayer + 1) / spacingIfUniform) - 1 : columnFromThisLayer / spacingIfUniform;
                         FindColumnFromThisLayerThatLinesUpWithColumnFromBaseLayer = (columnFromBaseLayer) => columnFromBaseLayer * spacingIfUniform;
                     }
                     else {
@@ -1340,7 +1339,7 @@ namespace DynamicLoadingKit
                         // Same floor correction for negative layers. Truncation alone would map
                         // layer -1 onto base layer 0.
                         if (layerFromThisLayer < 0)
-                            return (layerFromThisLayer / gridLayerState.worldGrid.Layers) - 1;
+                            return ((layerFromThisLayer + 1) / gridLayerState.worldGrid.Layers) - 1;
                         else
                             return layerFromThisLayer / gridLayerState.worldGrid.Layers;
                     };
@@ -1359,7 +1358,7 @@ namespace DynamicLoadingKit
 
                         layerTranslationArray = null;
 
-                        FindLayerFromBaseLayerThatLayerFromThisLayerIsIn = (layerFromThisLayer) => layerFromThisLayer / spacingIfUniform;
+                        FindLayerFromBaseLayerThatLayerFromThisLayerIsIn = (layerFromThisLayer) => layerFromThisLayer < 0 ? ((layerFromThisLayer + 1) / spacingIfUniform) - 1 : layerFromThisLayer / spacingIfUniform;
                         FindLayerFromThisLayerThatLinesUpWithLayerFromBaseLayer = (layerFromBaseLayer) => layerFromBaseLayer * spacingIfUniform;
                     }
                     else {
@@ -1997,8 +1996,8 @@ namespace DynamicLoadingKit
 
                 SelfCreatingPool<WorldCell> pool = GetPoolForLOD(lod);
 
-                // Only game object LODs have a chunk array to return. Matched cells were pooled
-                // earlier, but they are still in cellList2 and get cleared again here.
+                // Only game object LODs have a chunk array to return. Matched cells are still in
+                // cellList2 and are cleared and pooled here.
                 if (DoesLODUseGameObjects(lod)) {
                     foreach (WorldCell cell in cells) {
                         ClearWorldCellData(cell);
@@ -2041,6 +2040,8 @@ namespace DynamicLoadingKit
 
         // Call this from the world shifter
         internal IEnumerator<YieldInstruction> RemoveAllCells() {
+
+            DestroyChunksOfInterruptedOperation();
 
             // Nothing to remove when there are no cells.
             if (worldCells.Count == 0) yield break;
@@ -2103,6 +2104,50 @@ namespace DynamicLoadingKit
                 cells.Clear();
 
                 yield return yieldOrContinue;
+            }
+        }
+
+        // DestroyChunksOfInterruptedOperation
+        // An operation stopped part way (the World torn down) leaves the cells it works on in its
+        // lists: the cells it adds or transitions to may lack chunks and are not in the hierarchy
+        // yet, and the cells it removes or transitions from are out of worldCells with their
+        // chunks. Their attached chunks are destroyed and they are dropped, so that RemoveAllCells
+        // hands on only whole cells. After a finished operation the lists are empty.
+        private void DestroyChunksOfInterruptedOperation() {
+
+            List<WorldCell> cells = new List<WorldCell>(tempCellsNRO1);
+            tempCellsNRO1.Clear();
+            if (tempCellsRO1 != null) {
+                cells.AddRange(tempCellsRO1);
+                cells.AddRange(tempCellsRO2);
+                tempCellsRO1.Clear();
+                tempCellsRO2.Clear();
+            }
+
+            for (int lod = 0; lod < levelsOfDetail; ++lod) {
+                foreach (LODIndexedLists<WorldCell> lists in new LODIndexedLists<WorldCell>[] { cellList1, cellList2, cellList3, cellList4, nonReadonlyList1, nonReadonlyList2 }) {
+                    cells.AddRange(lists[lod]);
+                    lists[lod].Clear();
+                }
+
+                foreach (ReadOnlyLODIndexedLists<LODTransition> transitions in lodTransitions) {
+                    foreach (LODTransition transition in transitions[lod]) {
+                        cells.Add(transition.transitionFrom);
+                        cells.Add(transition.transitionTo);
+                    }
+                    transitions[lod].Clear();
+                }
+            }
+
+            foreach (WorldCell cell in cells) {
+                for (int i = 0; cell.chunks != null && i < cell.chunks.Length; ++i) {
+                    UnityEngine.Object.Destroy(cell.chunks[i]);
+                    cell.chunks[i] = null;
+                }
+
+                WorldCell cellInWorld;
+                if (worldCells.TryGetValue(cell.zeroBasedCellOnEndlessGrid, out cellInWorld) && cellInWorld == cell)
+                    worldCells.Remove(cell.zeroBasedCellOnEndlessGrid);
             }
         }
 
@@ -2979,19 +3024,13 @@ namespace DynamicLoadingKit
                     int indexOfCellToActivateWithMatchingWorldGridCell;
                     if (DoesWorldGridCellOnCellToDeactivateMatchWorldGridCellOnAnyCellsAboutToBeActivated(CurrentLODdeactivatedCells[i].CellOnWorldGrid, CurrentLODCellsNeedingChunks, out indexOfCellToActivateWithMatchingWorldGridCell)) {
 
-                        // A matched cell has its chunks moved out and goes straight to the pool
-                        // without ClearWorldCellData. Its users array and chunk array stay with it
-                        // until the end-of-operation cleanup clears them.
-                        WorldCell cellToDeactivate = CurrentLODdeactivatedCells[i];
-
+                        // A matched cell has its chunks moved out. It stays in cellList2, so the
+                        // end-of-operation cleanup clears it and returns it to its pool.
                         // transfer the chunks of the soon to be inactive cell to the soon to be active cell
                         TransferChunks(CurrentLODCellsNeedingChunks[indexOfCellToActivateWithMatchingWorldGridCell], CurrentLODdeactivatedCells[i]);
 
                         // remove the soon to be activated cell from the needing chunks list (by LOD)
                         CurrentLODCellsNeedingChunks.RemoveAt(indexOfCellToActivateWithMatchingWorldGridCell);
-
-                        // return the now empty cell to the appropriate LOD pool
-                        GetPoolForLOD(lod).AddObject(cellToDeactivate);
 
                         // remove the cell from deactivated cells list (by LOD)
                         CurrentLODdeactivatedCells.RemoveAt(i);

@@ -108,7 +108,14 @@ namespace DynamicLoadingKit
                 }
 
                 gridLayers[i] = new GridLayer();
-                gridLayers[i].Initialize(this, i, state, gridLayerPoolingOptions, endlessAxes, i == 0 ? null : gridLayers[0], baseLayerOriginCell, errorList);
+                try
+                {
+                    gridLayers[i].Initialize(this, i, state, gridLayerPoolingOptions, endlessAxes, i == 0 ? null : gridLayers[0], baseLayerOriginCell, errorList);
+                }
+                catch (WorldGridMismatchException e)
+                {
+                    errorList.Add(e.Message);
+                }
 
                 if (errorList.Count > 0)
                 {
@@ -252,7 +259,7 @@ namespace DynamicLoadingKit
         {
             State = WorldState.UpdatingWorldWithReset;
 
-            foreach (IWorldUser user in worldUsers)
+            foreach (IWorldUser user in worldUsers.ToArray())
             {
                 while (!user.IsReadyForWorldReset())
                     yield return null;
@@ -330,7 +337,7 @@ namespace DynamicLoadingKit
                 }
             }
 
-            foreach (IWorldUser user in worldUsers)
+            foreach (IWorldUser user in worldUsers.ToArray())
                 user.OnOriginCellsChanged(newOriginCells);
 
             State = WorldState.Idle;
@@ -338,7 +345,7 @@ namespace DynamicLoadingKit
 
         private IEnumerator<YieldInstruction> TellUsersWorldWasReset(Vector3 shiftAmount, ReadOnlyArray<Cell> newOriginCells, ReadOnlyArray<Cell> endlessGridCellShifts)
         {
-            foreach (IWorldUser user in worldUsers)
+            foreach (IWorldUser user in worldUsers.ToArray())
             {
                 if (user.UseFastOnWorldResetMethod)
                 {

@@ -69,6 +69,7 @@ namespace DynamicLoadingKit
         /// <summary>
         /// Adds the signed change in users per LOD. The active LOD is the lowest LOD with users;
         /// when it changes, or the last user leaves, the old one is kept in indexOfPreviousLOD.
+        /// LevelOfDetail stays that of the cell's objects; the copy made for a new LOD sets its own.
         /// </summary>
         internal void UpdateUsers(int[] changeInUsers, out bool lodChanged)
         {
@@ -87,10 +88,7 @@ namespace DynamicLoadingKit
 
             indexOfPreviousLOD = indexOfActiveLOD;
             if (newActiveLOD != -1)
-            {
                 indexOfActiveLOD = newActiveLOD;
-                LevelOfDetail = newActiveLOD + 1;
-            }
         }
         #endregion
 

@@ -170,6 +170,23 @@ namespace GridStreaming.Tests
             return scene;
         }
 
+        /// <summary>
+        /// Adds a second grid layer to a scene that Build's configure is setting up, with its own
+        /// pattern (repository ID 2) on the Active Grid.
+        /// </summary>
+        internal void AddGridLayer(WorldGridBase grid, LoadingPattern pattern)
+        {
+            GridLayerState second = new GridLayerState();
+            Set(second, "worldGrid", grid);
+            Set(second, "cellListeners", new CellListener[0]);
+            Set(second, "lodOverrides", new LODOverride[0]);
+            Set(world, "gridLayerStates", new[] { layer, second });
+            Set(activeGrid, "loadingPatternRepository", Repository(Get<LoadingPattern[]>(repository, "loadingPatterns")[0], pattern));
+            ActiveGridLayerState activeLayer = new ActiveGridLayerState();
+            Set(activeLayer, "repositoryIndexOfLoadingPattern", 1);
+            Set(activeGrid, "activeGridLayerStates", new[] { activeGrid.activeGridLayerStates[0], activeLayer });
+        }
+
         /// <summary>Runs frames until the World has nothing left to do and the player's move was seen.</summary>
         internal void RunUntilIdle(int maxFrames = 10000)
         {

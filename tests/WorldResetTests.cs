@@ -100,12 +100,17 @@ namespace GridStreaming.Tests
             GameObject cellObject = scene.Cells()[(7, 7)].GetCellObjectBelongingToCell(1);
 
             scene.world.ResetWorld(7, 7, 1);
+            RecordingUser registeredWhileWaiting = new RecordingUser();
             for (int i = 0; i < 3; i++)
+            {
                 EngineHost.RunFrame();
+                scene.world.Register(registeredWhileWaiting);
+            }
             Assert.Equal(new Vector3(60, 0, 60), cellObject.transform.position);
 
             scene.RunUntilIdle();
             Assert.Equal(new[] { "ready?", "ready?", "ready?", "ready?", "slow", "origin 7,7" }, user.calls);
+            Assert.Equal(new[] { "slow", "origin 7,7" }, registeredWhileWaiting.calls);
             Assert.Equal(new Vector3(-60, 0, -60), user.shift);
             Assert.Equal(Vector3.zero, cellObject.transform.position);
         }

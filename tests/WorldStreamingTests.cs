@@ -128,6 +128,62 @@ namespace GridStreaming.Tests
             Assert.Equal(Enumerable.Range(1, 5).Select(r => (r, 1)).OrderBy(c => c), listener.removed.OrderBy(c => c));
         }
 
+        /// <summary>Records the LOD and object of each cell removed, LOD transitions included.</summary>
+        public sealed class LODRecordingListener : CellListener
+        {
+            internal readonly List<(int lod, string name)> removed = new List<(int, string)>();
+
+            public override IEnumerator<YieldInstruction> OnCellsRemoved(ReadOnlyList<WorldCell> cells, bool areCellsActive, int batchNumber, int totalBatchesToExpect)
+            {
+                foreach (WorldCell cell in cells)
+                    removed.Add((cell.LevelOfDetail, cell.GetCellObjectBelongingToCell(1).name));
+                yield break;
+            }
+        }
+
+        [Fact]
+        public void ACellLeftByAnLODChangeIsHeardWithTheLODOfItsObject()
+        {
+            LODRecordingListener listener = null;
+            TestScene scene = BuildOn6x6(new Vector3(25, 0, 25), s =>
+            {
+                listener = s.worldObject.AddComponent<LODRecordingListener>();
+                TestScene.Set(listener, "ignoreLODTransitions", false);
+                TestScene.Set(s.layer, "cellListeners", new CellListener[] { listener });
+            });
+            scene.RunUntilIdle();
+
+            scene.MovePlayerTo(new Vector3(35, 0, 25));
+
+            Assert.Contains((2, "Far_5_3"), listener.removed);
+            Assert.Contains((1, "Near_2_3"), listener.removed);
+            Assert.All(listener.removed, r => Assert.StartsWith(r.lod == 1 ? "Near_" : "Far_", r.name));
+        }
+
+        [Fact]
+        public void AJumpOnAnEndlessAxisGivesEachCellItsOwnWorldCellAndObject()
+        {
+            TestScene scene = BuildOn6x6(new Vector3(25, 0, 25), s =>
+            {
+                GridValues<bool> endless = new GridValues<bool>();
+                TestScene.Set(endless, "columnValue", true);
+                TestScene.Set(s.world, "endlessAxes", endless);
+            });
+            scene.RunUntilIdle();
+
+            scene.MovePlayerTo(new Vector3(55, 0, 25));
+            scene.MovePlayerTo(new Vector3(65, 0, 25));
+
+            Dictionary<(int row, int column), WorldCell> cells = scene.Cells();
+            Assert.Equal(25, cells.Values.Distinct().Count());
+            foreach (var cell in cells)
+                Assert.Equal(Expected(cell.Key.row, cell.Key.column, 3, 7).Replace("_" + cell.Key.column + "_", "_" + ((cell.Key.column - 1) % 6 + 1) + "_"), cell.Value.GetCellObjectBelongingToCell(1).name);
+            List<GameObject> roots = new List<GameObject>();
+            scene.worldObject.scene.GetRootGameObjects(roots);
+            Assert.Equal(new[] { "Player", "World" }, roots.Select(r => r.name).OrderBy(n => n));
+            Assert.Empty(EngineHost.LoggedErrors);
+        }
+
         [Fact]
         public void APlayerAtTheEdgeOfABoundedGridLoadsNoCellOutsideIt()
         {
@@ -178,6 +234,32 @@ namespace GridStreaming.Tests
             Assert.Equal(25, listener.removed.Count);
             Assert.Null(TestScene.Get<World>(scene.activeGrid, "world"));
             Assert.Empty(TestScene.Get<Registry<CellObjectLoaderUser>>(scene.loader, "registeredUsers").RegistrantEntries());
+        }
+
+        [Fact]
+        public void DestroyingTheWorldAtAnyFrameOfAMoveDestroysEveryAttachedObjectAndTellsItsUsers()
+        {
+            for (int frames = 1; ; frames++)
+            {
+                EngineHost.Reset();
+                TestScene scene = BuildOn6x6(new Vector3(25, 0, 25), s => TestScene.Set(s.world.HierarchyOrganizer, "rootOption", 0));
+                scene.RunUntilIdle();
+                scene.player.transform.position = new Vector3(45, 0, 35);
+                for (int frame = 0; frame < frames; frame++)
+                    EngineHost.RunFrame();
+                if (!scene.world.IsBusy)
+                    break;
+                List<GameObject> attached = new List<GameObject>();
+                scene.worldObject.scene.GetRootGameObjects(attached);
+                attached.RemoveAll(o => o == scene.worldObject || o == scene.player);
+
+                Object.Destroy(scene.worldObject);
+
+                Assert.NotEmpty(attached);
+                Assert.All(attached, o => Assert.True(o == null, o.name + " after " + frames + " frames"));
+                Assert.Empty(EngineHost.LoggedErrors);
+                Assert.Null(TestScene.Get<World>(scene.activeGrid, "world"));
+            }
         }
 
         [Fact]
