@@ -1,5 +1,5 @@
 // A plain stand-in for the Unity engine, not the engine: the attributes scripts put on their
-// classes and fields for the editor. They carry their text and do nothing else.
+// classes and fields for the editor. They take their text and do nothing with it.
 using System;
 
 namespace UnityEngine
@@ -17,11 +17,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class TooltipAttribute : Attribute
     {
-        public readonly string tooltip;
-
         public TooltipAttribute(string tooltip)
         {
-            this.tooltip = tooltip;
         }
     }
 
@@ -30,9 +27,6 @@ namespace UnityEngine
     {
         public AddComponentMenu(string menuName)
         {
-            componentMenu = menuName;
         }
-
-        public string componentMenu { get; }
     }
 }

@@ -11,11 +11,6 @@ namespace UnityEngine
             Console.WriteLine(Text(message));
         }
 
-        public static void LogWarning(object message)
-        {
-            Console.WriteLine("Warning: " + Text(message));
-        }
-
         public static void LogError(object message)
         {
             string text = Text(message);

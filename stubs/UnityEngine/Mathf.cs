@@ -10,16 +10,6 @@ namespace UnityEngine
             return value < min ? min : value > max ? max : value;
         }
 
-        public static int Clamp(int value, int min, int max)
-        {
-            return value < min ? min : value > max ? max : value;
-        }
-
-        public static float Clamp01(float value)
-        {
-            return Clamp(value, 0f, 1f);
-        }
-
         /// <summary>True when a and b differ by less than a millionth of the larger one.</summary>
         public static bool Approximately(float a, float b)
         {

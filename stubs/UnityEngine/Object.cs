@@ -52,11 +52,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static implicit operator bool(Object obj)
-        {
-            return !IsNull(obj);
-        }
-
         public override bool Equals(object other)
         {
             if (other is null)
@@ -67,11 +62,6 @@ namespace UnityEngine
         public override int GetHashCode()
         {
             return instanceID;
-        }
-
-        public override string ToString()
-        {
-            return name + " (" + GetType().FullName + ")";
         }
     }
 }

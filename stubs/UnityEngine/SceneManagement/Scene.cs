@@ -39,13 +39,6 @@ namespace UnityEngine.SceneManagement
             get { return Data == null ? -1 : Data.buildIndex; }
         }
 
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> roots = new List<GameObject>();
-            GetRootGameObjects(roots);
-            return roots.ToArray();
-        }
-
         /// <summary>Clears the list and fills it with the scene's objects that have no parent.</summary>
         public void GetRootGameObjects(List<GameObject> rootGameObjects)
         {

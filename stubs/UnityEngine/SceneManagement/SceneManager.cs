@@ -53,19 +53,9 @@ namespace UnityEngine.SceneManagement
             Request(sceneBuildIndex, mode, false);
         }
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            Request(BuildIndexOf(sceneName), mode, false);
-        }
-
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
         {
             return Request(sceneBuildIndex, mode, true);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            return Request(BuildIndexOf(sceneName), mode, true);
         }
 
         /// <summary>Destroys what is left in the scene on the next frame. Null if the scene is not loaded.</summary>
@@ -79,16 +69,6 @@ namespace UnityEngine.SceneManagement
             AsyncOperation operation = new AsyncOperation();
             pendingUnloads.Add(new PendingUnload { scene = data, operation = operation });
             return operation;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            foreach (SceneData data in loadedScenes)
-            {
-                if (data.name == sceneName && !data.unloadRequested)
-                    return UnloadSceneAsync(new Scene(data.handle));
-            }
-            return null;
         }
 
         /// <summary>Moves a root object, with its children, into another loaded scene.</summary>
