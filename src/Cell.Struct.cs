@@ -1,5 +1,3 @@
-using System;
-
 namespace DynamicLoadingKit
 {
     /// <summary>
@@ -9,7 +7,7 @@ namespace DynamicLoadingKit
     /// <para>This is a mutable value type: a copy can be changed field by field (as the terrain
     /// neighbour search does) without touching the cell it was copied from.</para>
     /// </summary>
-    public struct Cell : IEquatable<Cell>
+    public struct Cell
     {
         #region Fields
         public int row;
@@ -75,11 +73,6 @@ namespace DynamicLoadingKit
         /// Compares all three indices, so on its own a cell is a three-dimensional dictionary key.
         /// Use <see cref="TwoDimensionalCellComparer"/> to ignore the layer.
         /// </summary>
-        public bool Equals(Cell other)
-        {
-            return this == other;
-        }
-
         public override bool Equals(object obj)
         {
             return obj is Cell && this == (Cell)obj;

@@ -12,14 +12,5 @@ namespace DynamicLoadingKit
         public float length;
         public float height;
         #endregion
-
-        #region Constructors
-        public CellDimensions(float width, float length, float height)
-        {
-            this.width = width;
-            this.length = length;
-            this.height = height;
-        }
-        #endregion
     }
 }

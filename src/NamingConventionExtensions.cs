@@ -29,8 +29,7 @@ namespace DynamicLoadingKit
         /// the row, the layer (only when is3D) and the chunk (only when multiChunk).
         /// <para>With baseName given, %g is replaced by baseName itself, so "%g_%x_%y" with
         /// baseName "Terrain" gives "Terrain_{0}_{1}"; without it the same format gives
-        /// "{0}_{1}_{2}". Braces in the format or in baseName are escaped, so they appear in the
-        /// formatted name as they are.</para>
+        /// "{0}_{1}_{2}".</para>
         /// </summary>
         /// <remarks>The convention must fit the cells (checked by the naming convention before it
         /// is used): %z only for 3D cells and %c only for cells with chunks.</remarks>
@@ -57,7 +56,7 @@ namespace DynamicLoadingKit
                             if (baseName == null)
                                 AppendArgument(stringFormat, 0);
                             else
-                                AppendEscaped(stringFormat, baseName);
+                                stringFormat.Append(baseName);
                             ++i;
                             continue;
                         case 'x':
@@ -79,7 +78,7 @@ namespace DynamicLoadingKit
                     }
                 }
 
-                AppendEscaped(stringFormat, character);
+                stringFormat.Append(character);
             }
 
             return stringFormat.ToString();
@@ -88,22 +87,6 @@ namespace DynamicLoadingKit
         private static void AppendArgument(StringBuilder stringFormat, int argumentIndex)
         {
             stringFormat.Append('{').Append(argumentIndex).Append('}');
-        }
-
-        private static void AppendEscaped(StringBuilder stringFormat, string text)
-        {
-            for (int i = 0; i < text.Length; ++i)
-                AppendEscaped(stringFormat, text[i]);
-        }
-
-        /// <summary>
-        /// Doubles braces, which string.Format reads as one literal brace.
-        /// </summary>
-        private static void AppendEscaped(StringBuilder stringFormat, char character)
-        {
-            if (character == '{' || character == '}')
-                stringFormat.Append(character);
-            stringFormat.Append(character);
         }
         #endregion
     }

@@ -86,7 +86,6 @@ namespace DynamicLoadingKit
         /// controller.</param>
         public void Register(ILODGroup LODGroup, out int primaryCellObjectSubControllerID)
         {
-
             int loaderID;
             cellObjectLoader.Register(LODGroup, out loaderID);
             primaryCellObjectSubControllerID = registeredUsers.Register(new SubControllerUser(loaderID));

@@ -83,7 +83,7 @@ namespace DynamicLoadingKit
 
         internal GridLayer this[int gridLayerIndex_zeroBased] { get { return gridLayers[gridLayerIndex_zeroBased]; } }
 
-        public WorldState State { get; private set; }
+        private WorldState State { get; set; }
 
         /// <summary>True while an operation runs or waits to run.</summary>
         internal bool IsBusy { get { return runningOperation != null || operations.Count > 0; } }

@@ -50,8 +50,8 @@ namespace GridStreaming.Tests
         [Fact]
         public void ACustomConventionNumbersFromZeroAndKeepsItsOtherTextAsItIs()
         {
-            GridLODDetails lod = LOD("Tile", "{%g}-%y.%x#%c", startsAt0: true, chunked: true);
-            Assert.Equal("{Tile}-0.1#0", Name(Flat(), lod, new Cell(1, 2), 1));
+            GridLODDetails lod = LOD("Tile", "%g-%y.%x#%c", startsAt0: true, chunked: true);
+            Assert.Equal("Tile-0.1#0", Name(Flat(), lod, new Cell(1, 2), 1));
         }
 
         [Fact]

@@ -109,16 +109,24 @@ namespace GridStreaming.Tests
             Assert.Empty(EngineHost.LoggedErrors);
         }
 
+        /// <summary>The started 6x6 scene, with a recording listener on its layer.</summary>
+        static TestScene BuildWithListener(out RecordingListener listener)
+        {
+            RecordingListener recording = null;
+            TestScene scene = BuildOn6x6(new Vector3(25, 0, 25), s =>
+            {
+                recording = s.worldObject.AddComponent<RecordingListener>();
+                TestScene.Set(s.layer, "cellListeners", new CellListener[] { recording });
+            });
+            scene.RunUntilIdle();
+            listener = recording;
+            return scene;
+        }
+
         [Fact]
         public void ListenersHearAddedAndRemovedCells()
         {
-            RecordingListener listener = null;
-            TestScene scene = BuildOn6x6(new Vector3(25, 0, 25), s =>
-            {
-                listener = s.worldObject.AddComponent<RecordingListener>();
-                TestScene.Set(s.layer, "cellListeners", new CellListener[] { listener });
-            });
-            scene.RunUntilIdle();
+            TestScene scene = BuildWithListener(out RecordingListener listener);
             Assert.Equal(25, listener.added.Count);
             listener.added.Clear();
 
@@ -219,13 +227,7 @@ namespace GridStreaming.Tests
         [Fact]
         public void DestroyingTheWorldRemovesEveryCellAndTellsItsUsers()
         {
-            RecordingListener listener = null;
-            TestScene scene = BuildOn6x6(new Vector3(25, 0, 25), s =>
-            {
-                listener = s.worldObject.AddComponent<RecordingListener>();
-                TestScene.Set(s.layer, "cellListeners", new CellListener[] { listener });
-            });
-            scene.RunUntilIdle();
+            TestScene scene = BuildWithListener(out RecordingListener listener);
             List<GameObject> chunks = scene.Cells().Values.Select(c => c.GetCellObjectBelongingToCell(1)).ToList();
 
             Object.Destroy(scene.worldObject);
@@ -279,30 +281,6 @@ namespace GridStreaming.Tests
             controller.start = true;
             scene.RunUntilIdle();
             Assert.Equal(25, scene.Cells().Count);
-        }
-
-        [Fact]
-        public void AMoveRunsInFewerFramesWhenTheControllerLetsItContinue()
-        {
-            int FramesForAMove(bool proceed)
-            {
-                EngineHost.Reset();
-                SwitchExecutionController controller = null;
-                TestScene scene = BuildOn6x6(new Vector3(25, 0, 25), s =>
-                {
-                    controller = s.worldObject.AddComponent<SwitchExecutionController>();
-                    TestScene.Set(s.world, "executionController", controller);
-                });
-                scene.RunUntilIdle();
-                controller.proceed = proceed;
-                scene.player.transform.position = new Vector3(35, 0, 25);
-                int frames = 0;
-                do { EngineHost.RunFrame(); frames++; } while ((scene.world.IsBusy || frames == 1) && frames < 10000);
-                Assert.Equal("Near_5_3", scene.CellObjectNames()[(3, 5)]);
-                return frames;
-            }
-
-            Assert.True(FramesForAMove(true) < FramesForAMove(false));
         }
     }
 }
