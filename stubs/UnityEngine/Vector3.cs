@@ -32,11 +32,6 @@ namespace UnityEngine
             return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         }
 
-        public static Vector3 operator *(Vector3 a, float d)
-        {
-            return new Vector3(a.x * d, a.y * d, a.z * d);
-        }
-
         /// <summary>True when the vectors are within a tiny distance of each other.</summary>
         public static bool operator ==(Vector3 a, Vector3 b)
         {
