@@ -3026,6 +3026,7 @@ namespace DynamicLoadingKit
 
                         // A matched cell has its chunks moved out. It stays in cellList2, so the
                         // end-of-operation cleanup clears it and returns it to its pool.
+
                         // transfer the chunks of the soon to be inactive cell to the soon to be active cell
                         TransferChunks(CurrentLODCellsNeedingChunks[indexOfCellToActivateWithMatchingWorldGridCell], CurrentLODdeactivatedCells[i]);
 
