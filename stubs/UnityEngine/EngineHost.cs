@@ -51,11 +51,11 @@ namespace UnityEngine
 
         /// <summary>
         /// Runs one frame: scene unloads and loads asked for earlier, Start on active, enabled
-        /// behaviours not yet started, then FixedUpdate, Update and LateUpdate on active, enabled,
-        /// started behaviours,
+        /// behaviours not yet started, then FixedUpdate (fixedUpdates times: 0 for a frame shorter
+        /// than the fixed time step), Update and LateUpdate on active, enabled, started behaviours,
         /// then Time moves on by FrameDuration.
         /// </summary>
-        public static void RunFrame()
+        public static void RunFrame(int fixedUpdates = 1)
         {
             Time.BeginFrame(FrameDuration);
             SceneManager.ProcessFrame();
@@ -68,7 +68,8 @@ namespace UnityEngine
                     MessageDispatcher.Send(behaviour, "Start");
                 }
             }
-            SendToActive("FixedUpdate");
+            for (int i = 0; i < fixedUpdates; i++)
+                SendToActive("FixedUpdate");
             SendToActive("Update");
             SendToActive("LateUpdate");
 

@@ -104,19 +104,20 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Searches this object, then its active children depth first.
+        /// Searches this object, then its children depth first, skipping inactive objects (this
+        /// one included) unless includeInactive is set.
         /// </summary>
-        public T GetComponentInChildren<T>()
+        public T GetComponentInChildren<T>(bool includeInactive = false)
         {
+            if (!includeInactive && !activeInHierarchy)
+                return default(T);
             T found = GetComponent<T>();
             if (found != null)
                 return found;
 
             foreach (Transform child in ownTransform.children)
             {
-                if (!child.gameObject.activeInHierarchy)
-                    continue;
-                found = child.gameObject.GetComponentInChildren<T>();
+                found = child.gameObject.GetComponentInChildren<T>(includeInactive);
                 if (found != null)
                     return found;
             }
