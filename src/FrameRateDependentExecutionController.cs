@@ -79,24 +79,24 @@ namespace DynamicLoadingKit
 		private void FixedUpdate()
 		{
 			// FixedUpdate can run several times in one frame, so the flag lets only the first call
-			// start the stopwatch. On a frame with no FixedUpdate the stopwatch stays reset and
-			// reads 0.
+			// restart the stopwatch. On a frame with no FixedUpdate it runs on from the last
+			// LateUpdate.
 			if (startFrameStopWatch)
 			{
 				startFrameStopWatch = false;
 				//Starts Frame from the begining of frame update loop, because the script will have accurrate timing 
-				frameStopWatch.Start();	
+				frameStopWatch.Restart();	
 			}
 		}
 		
-		//When the frame is finished rendering, stop and reset Stopwatch
+		//When the frame is finished rendering, restart Stopwatch
 		private void LateUpdate()
 		{
 			//Allows Stopwatch to restart at the begining of the next frame
 			startFrameStopWatch = true;
-			// Reset stops and zeroes the stopwatch, so time between LateUpdate and the next
-			// FixedUpdate is never counted toward the limit.
-			frameStopWatch.Reset();
+			// Restart zeroes the stopwatch and keeps it running; the next FixedUpdate restarts it,
+			// so time between LateUpdate and that FixedUpdate is not counted toward the limit.
+			frameStopWatch.Restart();
 		}
 		
 		/// <summary>

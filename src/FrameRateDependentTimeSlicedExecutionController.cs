@@ -105,24 +105,24 @@ namespace DynamicLoadingKit
 		//At the begining of the Fixed Update loop, Framestopwatch starts counting until the frame rendering occurs.
 		private void FixedUpdate()
 		{
-			// FixedUpdate can run several times in one frame, so only the first call starts the
-			// stopwatch. On a frame with no FixedUpdate the stopwatch stays reset and reads 0.
+			// FixedUpdate can run several times in one frame, so only the first call restarts the
+			// stopwatch. On a frame with no FixedUpdate it runs on from the last LateUpdate.
 			if (startFrameStopWatch)
 			{
 				startFrameStopWatch = false;
 				//Starts Frame from the begining of frame update loop, because the script will have accurrate timing  
-				frameStopWatch.Start();	
+				frameStopWatch.Restart();	
 			}
 		}
 		
-		//When the frame is finished rendering, stop and reset Stopwatch
+		//When the frame is finished rendering, restart Stopwatch
 		private void LateUpdate()
 		{
 			//Allows Stopwatch to restart at the begining of the next frame
 			startFrameStopWatch = true;
-			// Stops and zeroes the stopwatch, so each frame's timing and slice are measured from
-			// that frame's first FixedUpdate.
-			frameStopWatch.Reset();
+			// Zeroes the stopwatch and keeps it running, so each frame's timing and slice are
+			// measured from that frame's first FixedUpdate, or from here when it has none.
+			frameStopWatch.Restart();
 		}
 		
 		/// <summary>

@@ -30,11 +30,11 @@ namespace GridStreaming.Tests
             return host.AddComponent<T>();
         }
 
-        static bool[] Frame(Probe probe, Action<List<bool>> body)
+        static bool[] Frame(Probe probe, Action<List<bool>> body, int fixedUpdates = 1)
         {
             List<bool> answers = new List<bool>();
             probe.onUpdate = () => body(answers);
-            EngineHost.RunFrame();
+            EngineHost.RunFrame(fixedUpdates);
             Assert.Empty(EngineHost.LoggedErrors);
             return answers.ToArray();
         }
@@ -70,6 +70,14 @@ namespace GridStreaming.Tests
                 for (int i = 0; i < 4; i++) a.Add(controller.ShouldStartExecuting());
             }));
             Assert.Equal(new[] { true }, Frame(probe, a => a.Add(controller.ShouldStartExecuting())));
+
+            // A frame that runs no FixedUpdate (frame rate above the fixed step rate) is limited too.
+            Assert.Equal(new[] { true, false }, Frame(probe, a =>
+            {
+                a.Add(controller.ShouldStartExecuting());
+                Wait(.07);
+                a.Add(controller.ShouldContinueExecuting());
+            }, fixedUpdates: 0));
         }
 
         [Fact]
@@ -91,6 +99,14 @@ namespace GridStreaming.Tests
                 a.Add(controller.ShouldStartExecuting());
             }));
             Assert.Equal(new[] { true }, Frame(probe, a => a.Add(controller.ShouldStartExecuting())));
+
+            // A frame that runs no FixedUpdate (frame rate above the fixed step rate) is sliced too.
+            Assert.Equal(new[] { true, false }, Frame(probe, a =>
+            {
+                a.Add(controller.ShouldStartExecuting());
+                Wait(.07);
+                a.Add(controller.ShouldContinueExecuting());
+            }, fixedUpdates: 0));
         }
     }
 }
