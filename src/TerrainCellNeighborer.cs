@@ -104,7 +104,7 @@ namespace DynamicLoadingKit
 					
 					foreach(WorldCellWithTerrain c in cells)
 					{
-						c.terrain = c.GetCellObjectBelongingToCell_ZeroBased(0).GetComponentInChildren<Terrain>();
+						c.terrain = c.GetCellObjectBelongingToCell_ZeroBased(0).GetComponentInChildren<Terrain>(true);
 						SetCellNeighbors(c);
 
 						yield return yieldOrContinue;
@@ -130,7 +130,7 @@ namespace DynamicLoadingKit
 
 					foreach(WorldCellWithTerrain c in cells)
 					{
-						c.terrain = c.GetCellObjectBelongingToCell_ZeroBased(0).GetComponentInChildren<Terrain>();
+						c.terrain = c.GetCellObjectBelongingToCell_ZeroBased(0).GetComponentInChildren<Terrain>(true);
 						c.terrain.allowAutoConnect = true;
 						c.terrain.groupingID = groupingID;
 						SetCellNeighbors(c);
@@ -140,7 +140,7 @@ namespace DynamicLoadingKit
 				{
 					foreach(WorldCellWithTerrain c in cells)
 					{
-						c.terrain = c.GetCellObjectBelongingToCell_ZeroBased(0).GetComponentInChildren<Terrain>();
+						c.terrain = c.GetCellObjectBelongingToCell_ZeroBased(0).GetComponentInChildren<Terrain>(true);
 						c.terrain.allowAutoConnect = false;
 						SetCellNeighbors(c);
 					}

@@ -10,7 +10,11 @@ namespace GridStreaming.Tests
         static TestScene BuildTerrainScene(int nearRings, int farRings, System.Action<TestScene> configure)
         {
             foreach (string group in new[] { "NearTerrain", "FarTerrain" })
-                TestScene.RegisterScenes(group, 6, 6, root => root.AddComponent<Terrain>().size = new Vector3(10, 0, 10));
+                TestScene.RegisterScenes(group, 6, 6, root =>
+                {
+                    root.AddComponent<Terrain>().size = new Vector3(10, 0, 10);
+                    root.SetActive(false);
+                });
             WorldGridBase grid = TestScene.Grid(6, 6, 10f, TestScene.LOD("NearTerrain", CellObjectType.Unity_Terrain), TestScene.LOD("FarTerrain", CellObjectType.Unity_Terrain));
             return TestScene.Build(grid, TestScene.RingPattern(nearRings, farRings), new Vector3(25, 0, 25), configure);
         }
