@@ -381,10 +381,12 @@ namespace DynamicLoadingKit
             copyTo.sectionColumns = sectionColumns;
             copyTo.sectionLayers = sectionLayers;
             // Each cell pattern is copied into a fresh object, so the two loading patterns do not
-            // share CellPattern instances.
+            // share CellPattern instances. A null default pattern stays null.
             copyTo.cellPatterns = new CellPattern[cellPatterns.Length];
             for (int i = 0; i < cellPatterns.Length; i++)
             {
+                if (cellPatterns[i] == null)
+                    continue;
                 copyTo.cellPatterns[i] = new CellPattern();
                 cellPatterns[i].CopyTo(copyTo.cellPatterns[i]);
             }

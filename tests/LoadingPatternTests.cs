@@ -58,6 +58,10 @@ namespace GridStreaming.Tests
             Assert.Equal(new[] { (10, 20, 0), (10, 21, 1), (11, 20, 1) }, Cells(pattern, new Cell(2, 3, 7), new Cell(10, 20)));
             Assert.Equal(ring.Select(c => (c.row + 10, c.column + 20, 0)), Cells(pattern, new Cell(3, 2), new Cell(10, 20)));
             Assert.Equal(2, pattern.MaxLevelsOfDetail);
+
+            LoadingPattern withoutDefault = TestScene.Repository(
+                TestScene.Pattern("Sparse", 6, true, LoadingPatternType.NonUniformRing, null, ofCell2_3)).GetLoadingPatternByIndex(1);
+            Assert.Equal(new[] { (10, 20, 0), (10, 21, 1), (11, 20, 1) }, Cells(withoutDefault, new Cell(2, 3), new Cell(10, 20)));
         }
     }
 }
