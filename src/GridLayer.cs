@@ -1500,12 +1500,9 @@ namespace DynamicLoadingKit
             nonReadonlyList1 = new NonReadonlyLODIndexedLists<WorldCell>(levelsOfDetail);
             nonReadonlyList2 = new NonReadonlyLODIndexedLists<WorldCell>(levelsOfDetail);
 
-            // The temp readonly lists exist only when cellListeners is set, yet transition and
-            // single-LOD refresh code uses them.
-            if (gridLayerState.cellListeners != null) {
-                tempCellsRO1 = new ReadOnlyList<WorldCell>(25);
-                tempCellsRO2 = new ReadOnlyList<WorldCell>(25);
-            }
+            // The temp readonly lists are used by transition and single-LOD refresh code.
+            tempCellsRO1 = new ReadOnlyList<WorldCell>(25);
+            tempCellsRO2 = new ReadOnlyList<WorldCell>(25);
 
             // lod transitions
             lodTransitions = new ReadOnlyLODIndexedLists<LODTransition>[levelsOfDetail];
@@ -2054,7 +2051,8 @@ namespace DynamicLoadingKit
             foreach (var worldCell in worldCells.Values) {
 
                 cellList1[worldCell.indexOfActiveLOD].Add(worldCell);
-                nonReadonlyList1[worldCell.indexOfActiveLOD].Add(worldCell);
+                if (DoesLODUseGameObjects(worldCell.indexOfActiveLOD))
+                    nonReadonlyList1[worldCell.indexOfActiveLOD].Add(worldCell);
 
                 if (++count == addsPerFrame) {
                     count = 0;
@@ -2075,8 +2073,7 @@ namespace DynamicLoadingKit
             while (deactivateEnumerator.MoveNext())
                 yield return deactivateEnumerator.Current;
 
-            // This detaches from every LOD, including LODs without game objects, because
-            // nonReadonlyList1 is filled without that check.
+            // Only LODs with game objects have chunks to detach.
             IEnumerator<YieldInstruction> detatchEnumerator = DetatchCellChunks(nonReadonlyList1);
             while (detatchEnumerator.MoveNext())
                 yield return detatchEnumerator.Current;
@@ -2117,12 +2114,10 @@ namespace DynamicLoadingKit
 
             List<WorldCell> cells = new List<WorldCell>(tempCellsNRO1);
             tempCellsNRO1.Clear();
-            if (tempCellsRO1 != null) {
-                cells.AddRange(tempCellsRO1);
-                cells.AddRange(tempCellsRO2);
-                tempCellsRO1.Clear();
-                tempCellsRO2.Clear();
-            }
+            cells.AddRange(tempCellsRO1);
+            cells.AddRange(tempCellsRO2);
+            tempCellsRO1.Clear();
+            tempCellsRO2.Clear();
 
             for (int lod = 0; lod < levelsOfDetail; ++lod) {
                 foreach (LODIndexedLists<WorldCell> lists in new LODIndexedLists<WorldCell>[] { cellList1, cellList2, cellList3, cellList4, nonReadonlyList1, nonReadonlyList2 }) {
@@ -2607,9 +2602,8 @@ namespace DynamicLoadingKit
                     yield return attachEnumerator.Current;
             }
 
-            // Reads as true when cells are still waiting for phase 2, since cellList1 is cleared
-            // only once they activate.
-            AreAllWorldCellsActivated = !cellList1.IsEmpty;
+            // Cells still waiting for phase 2 stay in cellList1 until they activate.
+            AreAllWorldCellsActivated = cellList1.IsEmpty;
             if (!cellList3.IsEmpty)
                 PreResetWorldNeedsToBeDestroyed = true;
         }

@@ -15,6 +15,8 @@ namespace GridStreaming.Tests
             internal readonly List<string> calls = new List<string>();
             internal int notReadyAnswers;
             internal Vector3 shift;
+            internal GridLayer layer;
+            internal bool layerActivatedWhenToldSlow;
 
             public bool UseFastOnWorldResetMethod { get { return false; } }
             public void OnWorldDestroyed() { calls.Add("destroyed"); }
@@ -25,6 +27,8 @@ namespace GridStreaming.Tests
             public IEnumerator<YieldInstruction> OnWorldResetCompleteSlow(Vector3 shiftAmount, ReadOnlyArray<Cell> newOriginCells, ReadOnlyArray<Cell> endlessGridIndexAdjustments)
             {
                 shift = shiftAmount;
+                if (layer != null)
+                    layerActivatedWhenToldSlow = layer.AreAllWorldCellsActivated;
                 calls.Add("slow");
                 yield break;
             }
@@ -78,9 +82,15 @@ namespace GridStreaming.Tests
             scene.RunUntilIdle();
             Dictionary<(int row, int column), GameObject> before = Objects(scene);
             Dictionary<(int, int), string> names = scene.CellObjectNames();
+            // Users are told between the phases, while the new cells still wait for activation.
+            RecordingUser user = new RecordingUser { layer = scene.world[0], layerActivatedWhenToldSlow = true };
+            scene.world.Register(user);
 
             scene.world.ResetWorld(7, 7, 1);
             scene.RunUntilIdle();
+
+            Assert.False(user.layerActivatedWhenToldSlow);
+            Assert.True(scene.world[0].AreAllWorldCellsActivated);
 
             Dictionary<(int row, int column), GameObject> after = Objects(scene);
             Assert.Equal(names, scene.CellObjectNames());
@@ -118,7 +128,7 @@ namespace GridStreaming.Tests
         [Fact]
         public void RenamingAnLODsGroupReloadsItsObjectsUnderTheNewName()
         {
-            TestScene scene = BuildOn8x8(new Vector3(35, 0, 35));
+            TestScene scene = BuildOn8x8(new Vector3(35, 0, 35), s => TestScene.Set(s.layer, "cellListeners", null));
             scene.RunUntilIdle();
             List<GameObject> farObjects = Objects(scene).Values.Where(o => o.name.StartsWith("Far_")).ToList();
 
@@ -130,6 +140,7 @@ namespace GridStreaming.Tests
             Assert.Equal(9, names.Values.Count(n => n.StartsWith("Near_")));
             Assert.Equal("Distant_2_2", names[(2, 2)]);
             Assert.All(farObjects, old => Assert.True(old == null));
+            Assert.Empty(EngineHost.LoggedErrors);
         }
 
         [Fact]

@@ -88,7 +88,8 @@ namespace GridStreaming.Tests
         [Fact]
         public void MoveLoadsEnteringCellsDestroysLeavingOnesAndSwapsLODs()
         {
-            TestScene scene = BuildOn6x6(new Vector3(25, 0, 25));
+            // A layer with no cell listener list.
+            TestScene scene = BuildOn6x6(new Vector3(25, 0, 25), s => TestScene.Set(s.layer, "cellListeners", null));
             scene.RunUntilIdle();
             Dictionary<(int row, int column), WorldCell> before = scene.Cells();
             GameObject leaving = before[(3, 1)].GetCellObjectBelongingToCell(1);
@@ -236,6 +237,16 @@ namespace GridStreaming.Tests
             Assert.Equal(25, listener.removed.Count);
             Assert.Null(TestScene.Get<World>(scene.activeGrid, "world"));
             Assert.Empty(TestScene.Get<Registry<CellObjectLoaderUser>>(scene.loader, "registeredUsers").RegistrantEntries());
+
+            // Cells at an LOD whose cell object type is None have nothing to detach.
+            EngineHost.Reset();
+            scene = TestScene.Build(TestScene.Grid(6, 6, 10f, TestScene.LOD("Near", CellObjectType.None)), TestScene.RingPattern(1, 0), new Vector3(25, 0, 25));
+            scene.RunUntilIdle();
+            Assert.Equal(9, scene.Cells().Count);
+
+            Object.Destroy(scene.worldObject);
+
+            Assert.Empty(EngineHost.LoggedErrors);
         }
 
         [Fact]
