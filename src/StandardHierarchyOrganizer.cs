@@ -242,9 +242,8 @@ namespace DynamicLoadingKit {
                         };
                     }
                 } else {
-                    // Unlike the 3D-only path above, no "[LOD_{4}]" suffix is appended here, so
-                    // LOD names from 3D layers are left out of this format.
                     chunkParentCellNameFormat3D = _cellNamingConvention3D.GetStringFormatVersion( true, false );
+                    chunkParentCellNameFormat3D += "[LOD_{4}]";
 
                     // Each naming convention applies its own zero-based offset, so all four
                     // combinations of the two flags are built ahead of time.
