@@ -6,6 +6,6 @@ namespace DynamicLoadingKit {
     internal abstract class AxisBasedIndexer<T>
     {
         public abstract T GetValueByAxisValueOnEndlessGrid(int axisValueOnEndlessGrid);
-        public abstract T GetValueBAxisValueOnWorldGrid(int axisValueOnWorldGrid);
+        public abstract T GetValueByAxisValueOnWorldGrid(int axisValueOnWorldGrid);
     }
 }

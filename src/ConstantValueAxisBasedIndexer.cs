@@ -13,7 +13,7 @@ namespace DynamicLoadingKit {
             return value;
         }
 
-        public sealed override T GetValueBAxisValueOnWorldGrid(int axisValueOnWorldGrid) {
+        public sealed override T GetValueByAxisValueOnWorldGrid(int axisValueOnWorldGrid) {
             return value;
         }
     }

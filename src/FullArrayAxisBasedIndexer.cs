@@ -22,7 +22,7 @@ namespace DynamicLoadingKit
             return fullArray[EndlessToWorldIndex(axisValueOnEndlessGrid)];
         }
 
-        public sealed override T GetValueBAxisValueOnWorldGrid(int axisValueOnWorldGrid)
+        public sealed override T GetValueByAxisValueOnWorldGrid(int axisValueOnWorldGrid)
         {
             return fullArray[axisValueOnWorldGrid];
         }
