@@ -26,13 +26,13 @@ namespace DynamicLoadingKit
 		/// Coroutine form; cells may come in several batches, with batchNumber counting toward
 		/// totalBatchesToExpect.
 		/// </summary>
-		IEnumerator<YieldInstruction> OnCellsRemoved(ReadOnlyList<WorldCell> cells, bool areCellsActive, int totalBatchesToExpect, int batchNumber);
+		IEnumerator<YieldInstruction> OnCellsRemoved(ReadOnlyList<WorldCell> cells, bool areCellsActive, int batchNumber, int totalBatchesToExpect);
 		
-		IEnumerator<YieldInstruction> OnCellsAdded(ReadOnlyList<WorldCell> cells, bool areCellsActive, int totalBatchesToExpect, int batchNumber);
+		IEnumerator<YieldInstruction> OnCellsAdded(ReadOnlyList<WorldCell> cells, bool areCellsActive, int batchNumber, int totalBatchesToExpect);
 		
 		/// <summary>
 		/// Non-coroutine form for callers that must finish within one frame.
 		/// </summary>
-		void OnCellsAddedInSingleFrame(ReadOnlyList<WorldCell> cells, bool areCellsActive, int totalBatchesToExpect, int batchNumber);
+		void OnCellsAddedInSingleFrame(ReadOnlyList<WorldCell> cells, bool areCellsActive, int batchNumber, int totalBatchesToExpect);
 	}
 }

@@ -19,7 +19,7 @@ namespace DynamicLoadingKit
 		public bool InvokeOnCellsRemovedMethodAfterCellsAreDeactivated {get{return false;}}
 		
 		
-		public IEnumerator<YieldInstruction> OnCellsRemoved (ReadOnlyList<WorldCell> cells, bool areCellsActive, int totalBatchesToExpect, int batchNumber)
+		public IEnumerator<YieldInstruction> OnCellsRemoved (ReadOnlyList<WorldCell> cells, bool areCellsActive, int batchNumber, int totalBatchesToExpect)
 		{
 			// Only the first cell is type-checked; the foreach cast assumes every cell in the
 			// batch is a WorldCellWithTerrain.
@@ -66,7 +66,7 @@ namespace DynamicLoadingKit
 			c.terrain = null;
 		}
 		
-		public IEnumerator<YieldInstruction> OnCellsAdded (ReadOnlyList<WorldCell> cells, bool areCellsActive, int totalBatchesToExpect, int batchNumber)
+		public IEnumerator<YieldInstruction> OnCellsAdded (ReadOnlyList<WorldCell> cells, bool areCellsActive, int batchNumber, int totalBatchesToExpect)
 		{
 			if(cells[0] is WorldCellWithTerrain)
 			{
@@ -118,7 +118,7 @@ namespace DynamicLoadingKit
 		}
 
 		//handle the same frame things a bit differently
-		public void OnCellsAddedInSingleFrame (ReadOnlyList<WorldCell> cells, bool areCellsActive, int totalBatchesToExpect, int batchNumber)
+		public void OnCellsAddedInSingleFrame (ReadOnlyList<WorldCell> cells, bool areCellsActive, int batchNumber, int totalBatchesToExpect)
 		{
 			if(cells[0] is WorldCellWithTerrain)
 			{
