@@ -168,19 +168,19 @@ namespace DynamicLoadingKit
             bool hasChunk = namingConventionFormat.Contains("%c");
             // IndexOf returns -1 for a missing placeholder. A missing %g therefore passes every
             // order check, while a missing %y or %x is Invalid whenever %g is present.
-            int fileIndex = namingConventionFormat.IndexOf("%g");
+            int groupNameIndex = namingConventionFormat.IndexOf("%g");
             int rowIndex = namingConventionFormat.IndexOf("%y");
-            if (fileIndex > rowIndex) return CellStringOrdering.Invalid;
+            if (groupNameIndex > rowIndex) return CellStringOrdering.Invalid;
             int columnIndex = namingConventionFormat.IndexOf("%x");
-            if (fileIndex > columnIndex) return CellStringOrdering.Invalid;
+            if (groupNameIndex > columnIndex) return CellStringOrdering.Invalid;
             if (hasLayer)
             {
                 int layerIndex = namingConventionFormat.IndexOf("%z");
-                if (fileIndex > layerIndex) return CellStringOrdering.Invalid;
+                if (groupNameIndex > layerIndex) return CellStringOrdering.Invalid;
                 if (hasChunk)
                 {
                     int chunkIndex = namingConventionFormat.IndexOf("%c");
-                    if (fileIndex > chunkIndex) return CellStringOrdering.Invalid;
+                    if (groupNameIndex > chunkIndex) return CellStringOrdering.Invalid;
                     // The chunk placeholder must come after row, column and layer.
                     if (chunkIndex < rowIndex || chunkIndex < columnIndex || chunkIndex < layerIndex) return CellStringOrdering.Invalid;
                 }
@@ -212,7 +212,7 @@ namespace DynamicLoadingKit
                 if (hasChunk)
                 {
                     int chunkIndex = namingConventionFormat.IndexOf("%c");
-                    if (fileIndex > chunkIndex) return CellStringOrdering.Invalid;
+                    if (groupNameIndex > chunkIndex) return CellStringOrdering.Invalid;
                     if (chunkIndex < rowIndex || chunkIndex < columnIndex) return CellStringOrdering.Invalid;
                 }
                 if (rowIndex < columnIndex) return CellStringOrdering.Row_Column;

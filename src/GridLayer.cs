@@ -878,15 +878,15 @@ namespace DynamicLoadingKit
                         perLODSetTerrain[lod] = lodSetTerrain;
 
                         if (lodSetTerrain) {
-                            int lodGroupingLayer = lodOverride != null ? (lodOverride.overrideTerrainSettings ? lodOverride.terrainGroupingID : defaultGroupingID) : defaultGroupingID;
+                            int lodGroupingID = lodOverride != null ? (lodOverride.overrideTerrainSettings ? lodOverride.terrainGroupingID : defaultGroupingID) : defaultGroupingID;
 
                             if (usingUnifiedGroupingID) {
 
                                 if (!hasSetUnifiedGroupingID) {
-                                    unifiedGroupingID = lodGroupingLayer;
+                                    unifiedGroupingID = lodGroupingID;
                                     hasSetUnifiedGroupingID = true;
                                 }
-                                else if (unifiedGroupingID != lodGroupingLayer) {
+                                else if (unifiedGroupingID != lodGroupingID) {
                                     usingUnifiedGroupingID = false;
                                     perLODGroupingIDs = new int[levelsOfDetail];
 
@@ -895,11 +895,11 @@ namespace DynamicLoadingKit
                                         perLODGroupingIDs[i] = unifiedGroupingID;
 
                                     // set the lod that we just found the new non default primary sub controller for
-                                    perLODGroupingIDs[lod] = lodGroupingLayer;
+                                    perLODGroupingIDs[lod] = lodGroupingID;
                                 }
                             }
                             else
-                                perLODGroupingIDs[lod] = lodGroupingLayer;
+                                perLODGroupingIDs[lod] = lodGroupingID;
                         }
                     }
                     else perLODSetTerrain[lod] = false;
@@ -1616,11 +1616,11 @@ namespace DynamicLoadingKit
                 startingCellUsers = null;
             }
             else {
-                using (Dictionary<Cell, int[]>.Enumerator i = startingCellUsers.GetEnumerator()) {
+                using (Dictionary<Cell, int[]>.Enumerator enumerator = startingCellUsers.GetEnumerator()) {
 
-                    while (i.MoveNext()) {
-                        Cell cell = i.Current.Key;
-                        int[] userPerLOD = i.Current.Value;
+                    while (enumerator.MoveNext()) {
+                        Cell cell = enumerator.Current.Key;
+                        int[] userPerLOD = enumerator.Current.Value;
 
                         // The cell takes the lowest LOD index with any user. An all-zero array
                         // would index past the end here.
@@ -1672,14 +1672,14 @@ namespace DynamicLoadingKit
             }
 
             // Activate new cells and transition and reposition as neccessary
-            int numLODsToActivate = 0;
-            int activationsRemaining = cellList1.NumLODsWithItems();
+            int batchNumber = 0;
+            int totalBatches = cellList1.NumLODsWithItems();
 
             for (int lod = 0; lod < levelsOfDetail; ++lod) {
                 ReadOnlyList<WorldCell> cellsAtThisLOD = cellList1.GetReadOnlyList(lod);
                 if (cellsAtThisLOD.Count > 0) {
 
-                    ++numLODsToActivate;
+                    ++batchNumber;
 
                     bool lodUsesGameObjects = DoesLODUseGameObjects(lod);
 
@@ -1688,8 +1688,8 @@ namespace DynamicLoadingKit
                         RepositionAndSetLayersAndOrTagsForCells(cellsAtThisLOD, lod);
 
                     // Call Pre Activation On Cells Added Listeners
-                    foreach (ICellListener i in preActivationOnCellsAdded)
-                        i.OnCellsAddedInSingleFrame(cellsAtThisLOD, false, numLODsToActivate, activationsRemaining);
+                    foreach (ICellListener listener in preActivationOnCellsAdded)
+                        listener.OnCellsAddedInSingleFrame(cellsAtThisLOD, false, batchNumber, totalBatches);
 
                     // Activate The Chunks
                     if (AutoActivateLODGameObjects(lod)) {
@@ -1714,8 +1714,8 @@ namespace DynamicLoadingKit
                     }
 
                     // Call Post Activation On Cells Added Listeners (and event if no game objects to send event)
-                    foreach (ICellListener i in postActivationOnCellsAded)
-                        i.OnCellsAddedInSingleFrame(cellsAtThisLOD, true, numLODsToActivate, activationsRemaining);
+                    foreach (ICellListener listener in postActivationOnCellsAded)
+                        listener.OnCellsAddedInSingleFrame(cellsAtThisLOD, true, batchNumber, totalBatches);
                 }
             }
 
@@ -4395,10 +4395,10 @@ namespace DynamicLoadingKit
 
             public GridLODDetails GridLODDetails { get; private set; }
 
-            public LODGroup(GridLODDetails gridLODDetails, string groupName, World world, int gridLayerIndex) {
+            public LODGroup(GridLODDetails gridLODDetails, string groupName, World world, int gridLayer) {
 
                 World = world;
-                GridLayer = gridLayerIndex;
+                GridLayer = gridLayer;
                 GroupName = groupName;
                 GridLODDetails = gridLODDetails;
             }

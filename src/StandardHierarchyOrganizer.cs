@@ -223,8 +223,8 @@ namespace DynamicLoadingKit {
                 // A world on the XZ axes can have 3D grid layers above layer 1. If any layer is
                 // 3D, names are picked per cell so 3D cells keep their layer index.
                 if ( World[0].WorldGrid.WorldType == WorldType.Two_Dimensional_On_XZ_Axes ) {
-                    for ( int Grid_Layer = 1; Grid_Layer < World.GridLayers; Grid_Layer++ ) {
-                        if ( World[Grid_Layer].WorldGrid.WorldType == WorldType.Three_Dimensional )
+                    for ( int gridLayerIndex = 1; gridLayerIndex < World.GridLayers; gridLayerIndex++ ) {
+                        if ( World[gridLayerIndex].WorldGrid.WorldType == WorldType.Three_Dimensional )
                             containsCellsOn3DGridLayers = true;
                     }
                 }

@@ -70,8 +70,8 @@ namespace DynamicLoadingKit
 		{
 			// Converts ticks to seconds. For example, 50,000 ticks at a 10,000,000 Hz frequency is
 			// 0.005 s, which meets the default slice and stops execution.
-			double ticksPerSec = watch.ElapsedTicks / (double)Stopwatch.Frequency;
-			return (ticksPerSec < timeSlice);
+			double elapsedSeconds = watch.ElapsedTicks / (double)Stopwatch.Frequency;
+			return (elapsedSeconds < timeSlice);
 		}
 		#endregion
 	}
