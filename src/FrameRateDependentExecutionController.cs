@@ -106,7 +106,7 @@ namespace DynamicLoadingKit
 		public override bool ShouldStartExecuting()
 		{
 			//When there is frame time left or the suspension limit has been reached, indicate classes to start loading
-			if( ticksOfSuspendedExecution >= suspensionFrameLimit || (double)frameStopWatch.ElapsedTicks/(double)System.Diagnostics.Stopwatch.Frequency < frameTimeLimit) 
+			if( ticksOfSuspendedExecution >= suspensionFrameLimit || (double)frameStopWatch.ElapsedTicks/System.Diagnostics.Stopwatch.Frequency < frameTimeLimit) 
 			{
 				// Any granted start clears the count, whether spare time or the suspension limit
 				// allowed it.
@@ -129,7 +129,7 @@ namespace DynamicLoadingKit
 		{
 			// Ticks divided by Stopwatch.Frequency gives seconds. For example, 140,000 ticks at
 			// 10,000,000 Hz is .014 s, which already fails the default limit.
-			double currentFrameTime = (double)frameStopWatch.ElapsedTicks/(double)System.Diagnostics.Stopwatch.Frequency;
+			double currentFrameTime = (double)frameStopWatch.ElapsedTicks/System.Diagnostics.Stopwatch.Frequency;
 			return currentFrameTime < frameTimeLimit;
 		}
 	}

@@ -136,7 +136,7 @@ namespace DynamicLoadingKit
 			var elapsedTicks = frameStopWatch.ElapsedTicks;
 			
 			//When there is frame time left or the suspension limit has been reached, indicate classes to start loading
-			if( ticksOfSuspendedExecution >= suspensionFrameLimit || (double)elapsedTicks/(double)System.Diagnostics.Stopwatch.Frequency < executionStartFrameTimeLimit ) 
+			if( ticksOfSuspendedExecution >= suspensionFrameLimit || (double)elapsedTicks/System.Diagnostics.Stopwatch.Frequency < executionStartFrameTimeLimit ) 
 			{
 				// Any granted start clears the count, whether spare time or the suspension limit
 				// allowed it.
@@ -161,7 +161,7 @@ namespace DynamicLoadingKit
 		public override bool ShouldContinueExecuting()
 		{
 			//Converting it back to seconds, Seconds = elapsedTicks/Stopwatch.Frequency
-			double currentExecutionTime = (double)(frameStopWatch.ElapsedTicks - executionTickStart)/(double)System.Diagnostics.Stopwatch.Frequency;
+			double currentExecutionTime = (double)(frameStopWatch.ElapsedTicks - executionTickStart)/System.Diagnostics.Stopwatch.Frequency;
 				
 			// The slice is measured from the granted start, not from the frame start. For example,
 			// a start at 100,000 ticks at 10,000,000 Hz with the .005 s default ends at 150,000

@@ -276,7 +276,7 @@ namespace DynamicLoadingKit
                     CreateDetailedCell = delegate (PatternElement patternElement, Cell firstCellInInnerArea, int gridLayerIndex)
                     {
                         var offset = patternElement.offsetFromMainCell;
-                        return new DetailedCell(new Cell(firstCellInInnerArea.row + offset.row, firstCellInInnerArea.column + offset.column, firstCellInInnerArea.layer + offset.layer), gridLayerIndex, (int)patternElement.LOD);
+                        return new DetailedCell(new Cell(firstCellInInnerArea.row + offset.row, firstCellInInnerArea.column + offset.column, firstCellInInnerArea.layer + offset.layer), gridLayerIndex, patternElement.LOD);
                     };
                 }
                 else
@@ -296,7 +296,7 @@ namespace DynamicLoadingKit
                     CreateDetailedCell = delegate (PatternElement patternElement, Cell firstCellInInnerArea, int gridLayerIndex)
                     {
                         var offset = patternElement.offsetFromMainCell;
-                        return new DetailedCell(new Cell(firstCellInInnerArea.row + offset.row, firstCellInInnerArea.column + offset.column), gridLayerIndex, (int)patternElement.LOD);
+                        return new DetailedCell(new Cell(firstCellInInnerArea.row + offset.row, firstCellInInnerArea.column + offset.column), gridLayerIndex, patternElement.LOD);
                     };
                 }
                 else

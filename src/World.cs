@@ -75,7 +75,7 @@ namespace DynamicLoadingKit
 
         internal IExecutionController ExecutionController
         {
-            get { return executionController != null ? (IExecutionController)executionController : defaultExecutionController; }
+            get { return executionController != null ? executionController : defaultExecutionController; }
         }
 
         /// <summary>The number of grid layers.</summary>
