@@ -352,7 +352,6 @@ namespace DynamicLoadingKit
         public override void AttachCellChunksToCellsInSingleFrame<T>(List<T> cells, int loaderID)
         {
             AsyncSceneLoaderUser user = (AsyncSceneLoaderUser)RegisteredUsers[loaderID];
-            ICellString cellStringScript = user.CellString;
 
             // Assumes every preloaded scene has already arrived. Scenes still in flight stay in
             // loadingScenes and aren't attached here.

@@ -155,8 +155,7 @@ namespace DynamicLoadingKit
 		/// </summary>
 		protected bool DoesLODCellObjectIsPartOfUtilizeChunking(IWorldCell worldCellThatCellObjectBelongsTo)
 		{
-            bool doesUseChunking = this.World.GetWorldGridOfGridLayer(worldCellThatCellObjectBelongsTo.GridLayer).DoesLODUtilizeChunking(worldCellThatCellObjectBelongsTo.LevelOfDetail);
-            return doesUseChunking;
+			return this.World.GetWorldGridOfGridLayer(worldCellThatCellObjectBelongsTo.GridLayer).DoesLODUtilizeChunking(worldCellThatCellObjectBelongsTo.LevelOfDetail);
 		}
 		#endregion
 	}

@@ -281,9 +281,7 @@ namespace DynamicLoadingKit
 
                 for (int c = 1; c <= tTo.NumChunks; c++)
                 {
-					GameObject chunk = tTo.GetCellObjectBelongingToCell(c);
-					var rend = chunk.GetComponentInChildren<Renderer>();
-					transitionToRenderers.Add(rend);
+                    transitionToRenderers.Add(tTo.GetCellObjectBelongingToCell(c).GetComponentInChildren<Renderer>());
                     if (++count == RENDERERS_TO_GET_PER_FRAME)
                     {
                         yield return yieldOrContinue;
